@@ -14,7 +14,7 @@ namespace Lornevia.ComponentManagement.ComponentManager {
   /// </summary>
   [ProgId("Lornevia.CompMgr.ComponentManager")]
   public class ComponentManager : IComponentLauncher, IComponentContainer, IComponentContainer2, IComponentIntegrator, IInstallationInfo {
-    private readonly Dictionary<string, object> _components = new Dictionary<string, object>();
+    private readonly Dictionary<string, object> _components = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
     /// <summary>
     /// Constructs a manager whose installation root is the application's root catalog.
