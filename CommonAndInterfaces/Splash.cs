@@ -39,7 +39,7 @@ namespace Lornevia.CommonAndInterfaces.Utility {
         BackgroundImage = image
       };
       _form.Show();
-      _form.Refresh();
+      Application.DoEvents();
     }
 
     /// <summary>
