@@ -21,7 +21,8 @@ namespace Lornevia.Tests {
       var extra = Path.Combine(LauncherTests.ConfigSettings, "extra_test.xml");
       File.WriteAllText(extra, "<Configuration><SystemInfo Build=\"7\" /><Extra Value=\"1\" /></Configuration>");
       try {
-        var config = LauncherTests.Launch("TestExtra", new CommandLineInterpreter(new[] { "-b", "extra_test.xml" })).ComponentManager.ConfigurationParameterStorage;
+        var config = new ComponentLauncher(new ApplicationArguments(new[] { "/AppName=TestExtra", "/DynConfigFile=user.xml" }),
+          new CommandLineInterpreter(new[] { "-b", "extra_test.xml" })).ComponentManager.ConfigurationParameterStorage;
         Assert.Equal("1", config.OpenKey("Extra").GetStrValue("Value"));
         Assert.Equal("7", config.OpenKey("SystemInfo").GetStrValue("Build"));
         Assert.Equal("5.0.0.0", config.OpenKey("SystemInfo").GetStrValue("Version"));
@@ -39,14 +40,14 @@ namespace Lornevia.Tests {
       var staticText = File.ReadAllText(staticFile);
       var dynamicFile = LauncherTests.Profile("TestDynamic") + "/ConfigSettings/user.xml";
       try {
-        var config = LauncherTests.Launch("TestDynamic").ComponentManager.ConfigurationParameterStorage;
+        var config = LauncherTests.Launch("/AppName=TestDynamic", "/DynConfigFile=user.xml").ComponentManager.ConfigurationParameterStorage;
         Assert.True(File.Exists(dynamicFile));
         config.OpenKey("SystemInfo").SetStrValue("Theme", "dark");
         config.SetStrValue("Owner", "me");
         Assert.Contains("Theme=\"dark\"", File.ReadAllText(dynamicFile));
         Assert.Contains("Owner=\"me\"", File.ReadAllText(dynamicFile));
         Assert.Equal(staticText, File.ReadAllText(staticFile));
-        config = LauncherTests.Launch("TestDynamic").ComponentManager.ConfigurationParameterStorage;
+        config = LauncherTests.Launch("/AppName=TestDynamic", "/DynConfigFile=user.xml").ComponentManager.ConfigurationParameterStorage;
         Assert.Equal("dark", config.OpenKey("SystemInfo").GetStrValue("Theme"));
       }
       finally {
@@ -59,7 +60,7 @@ namespace Lornevia.Tests {
       var file = "/tmp/lornevia_autosave_test.xml";
       File.WriteAllText(file, "<Configuration><SystemInfo Version=\"1\" /></Configuration>");
       try {
-        var launcher = LauncherTests.Launch(null, null, "/ConfigFile=tmp/lornevia_autosave_test.xml");
+        var launcher = LauncherTests.Launch("/ConfigFile=tmp/lornevia_autosave_test.xml");
         launcher.ComponentManager.ConfigurationParameterStorage.SetStrValue("Saved", "yes");
         Assert.Contains("Saved=\"yes\"", File.ReadAllText(file));
       }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Lornevia.ApplicationManagement.LorneviaApplication;
 using Lornevia.CommonAndInterfaces.Interop.Parameter;
@@ -12,9 +13,8 @@ namespace Lornevia.Tests {
   public class LauncherTests {
     internal static readonly string ConfigSettings = Path.Combine(ApplicationProperties.RootCatalog(), "ConfigSettings");
 
-    internal static ComponentLauncher Launch(string appName, CommandLineInterpreter commandLine = null, params string[] args) {
-      var arguments = new ApplicationArguments(args.Length > 0 ? args : new[] { "/AppName=" + appName, "/DynConfigFile=user.xml" });
-      return commandLine == null ? new ComponentLauncher(arguments) : new ComponentLauncher(arguments, commandLine);
+    internal static ComponentLauncher Launch(params string[] args) {
+      return new ComponentLauncher(new ApplicationArguments(args));
     }
 
     internal static string Profile(string appName) {
@@ -41,7 +41,7 @@ namespace Lornevia.Tests {
     [Fact]
     public void LaunchHandsOnTheConfigurationAndFindsTheScreenManagersFrame() {
       try {
-        var launcher = Launch("TestStart", null, "/AppName=TestStart", "/AppInstance=3", "/DynConfigFile=user.xml");
+        var launcher = Launch("/AppName=TestStart", "/AppInstance=3", "/DynConfigFile=user.xml");
         var screenManager = (IParameterProvider)launcher.GetComponentByName("ScreenManager", typeof(IParameterProvider).GUID);
         Assert.Equal("TestStart", ((Form)screenManager.GetParameter("Frame")).Text);
         Assert.Null(launcher.GetComponentByName("ScreenManager", Guid.NewGuid()));
@@ -58,24 +58,27 @@ namespace Lornevia.Tests {
 
     [Fact]
     public void MissingComponentManagerDllGivesNoComponentManager() {
-      var bin = Path.Combine(ApplicationProperties.RootCatalog(), "bin");
-      var dll = Path.Combine(bin, "ComponentManager.dll");
-      File.Move(dll, dll + ".moved");
-      // A domain of its own, where ComponentManager.dll was never loaded.
-      var domain = AppDomain.CreateDomain("MissingComponentManager", null, new AppDomainSetup { ApplicationBase = bin });
+      // A copy of the installation without ComponentManager.dll, run in a domain of its own.
+      var root = ApplicationProperties.RootCatalog();
+      var copy = Path.Combine(Path.GetTempPath(), "LorneviaMissingComponentManager");
+      foreach (var file in Directory.GetFiles(root, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith("ComponentManager.dll"))) {
+        Directory.CreateDirectory(Path.GetDirectoryName(copy + file.Substring(root.Length)));
+        File.Copy(file, copy + file.Substring(root.Length), true);
+      }
+      var domain = AppDomain.CreateDomain("MissingComponentManager", null, new AppDomainSetup { ApplicationBase = Path.Combine(copy, "bin") });
       try {
         domain.DoCallBack(LaunchWithoutComponentManager);
         Assert.Equal(true, domain.GetData("NoComponentManager"));
       }
       finally {
         AppDomain.Unload(domain);
-        File.Move(dll + ".moved", dll);
+        Directory.Delete(copy, true);
         Directory.Delete(Profile("TestMissing"), true);
       }
     }
 
     private static void LaunchWithoutComponentManager() {
-      var launcher = Launch("TestMissing");
+      var launcher = Launch("/AppName=TestMissing", "/DynConfigFile=user.xml");
       AppDomain.CurrentDomain.SetData("NoComponentManager", launcher.ComponentManager == null
         && launcher.GetComponentByName("ScreenManager", typeof(IParameterProvider).GUID) == null);
     }
