@@ -26,7 +26,7 @@ namespace Lornevia.CommonAndInterfaces.Utility {
     /// folder, whose ProgId or full name is progId; null when there is none.
     /// </summary>
     public static T CreateInstanceFromProgID<T>(string progId) where T : class {
-      var binFiles = Directory.GetFiles(ApplicationProperties.RootCatalog() + @"\bin", "*.dll");
+      var binFiles = Directory.EnumerateFiles(ApplicationProperties.RootCatalog() + @"\bin", "*.dll");
       var assemblies = AppDomain.CurrentDomain.GetAssemblies().Concat(binFiles.Select(LoadFromOrNull));
       var type = assemblies.Where(a => a != null).SelectMany(TypesOf).FirstOrDefault(t => t.FullName == progId
         || t.GetCustomAttributes(typeof(ProgIdAttribute), false).Cast<ProgIdAttribute>().Any(p => p.Value == progId));
