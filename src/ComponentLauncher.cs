@@ -98,13 +98,13 @@ namespace Lornevia.ApplicationManagement.LorneviaApplication
                     string extraConfigurationFile = rootCatalog + @"\ConfigSettings\" + configParam;
                     _configStorage = XmlStructuredStorage.CreateFromFile(extraConfigurationFile);
                     auxStorage = XmlStructuredStorage.CreateFromFile(configurationFile);
-                    // If either file fails to load no merge happens, and _configStorage may stay
-                    // null.
+                    // If either file fails to load no merge happens, and the other file is used.
                     if ((auxStorage != null) && (_configStorage != null))
                     {
                         // Merge because it could be nice to have the base configuration file when you are making components come up their init method with command line base
                         _configStorage.Merge(auxStorage);
                     }
+                    _configStorage = _configStorage ?? auxStorage;
                 }
                 else
                 {
@@ -114,6 +114,10 @@ namespace Lornevia.ApplicationManagement.LorneviaApplication
             else
             {
                 _configStorage = XmlStructuredStorage.CreateFromFile(configurationFile);
+            }
+            if (_configStorage == null)
+            {
+                throw new FileNotFoundException("The configuration file could not be loaded.", configurationFile);
             }
 
             // load dynamic configuration file (if any)

@@ -67,6 +67,7 @@ namespace Lornevia.ApplicationManagement.LorneviaApplication {
         main._mainframe = null;
       }
       catch (Exception e) {
+        CloseSplashScreen();
         MessageBox.Show(e.ToString(), "Exception",
                                MessageBoxButtons.OK, MessageBoxIcon.Error);
       }

@@ -72,6 +72,7 @@ namespace Lornevia.ApplicationManagement.LorneviaApplication {
         CloseSplashScreen();
       }
       catch (Exception e) {
+        CloseSplashScreen();
         // No window run loop is started here; the WPF host keeps control after MainStart returns.
         MessageBox.Show(e.ToString(), "Exception",
                                MessageBoxButton.OK, MessageBoxImage.Error);

@@ -35,6 +35,19 @@ namespace Lornevia.Tests {
     }
 
     [Fact]
+    public void AMinusBFileThatFailsToLoadLeavesTheBaseFileAndNoFileAtAllIsReported() {
+      try {
+        var config = new ComponentLauncher(new ApplicationArguments(new[] { "/AppName=TestNoExtra", "/DynConfigFile=user.xml" }),
+          new CommandLineInterpreter(new[] { "-b", "missing.xml" })).ComponentManager.ConfigurationParameterStorage;
+        Assert.Equal("5.0.0.0", config.OpenKey("SystemInfo").GetStrValue("Version"));
+      }
+      finally {
+        Directory.Delete(LauncherTests.Profile("TestNoExtra"), true);
+      }
+      Assert.Throws<FileNotFoundException>(() => LauncherTests.Launch("/ConfigFile=missing.xml"));
+    }
+
+    [Fact]
     public void DynamicFileIsCreatedWrittenThroughAndReadBack() {
       var staticFile = Path.Combine(LauncherTests.ConfigSettings, "es50_config.xml");
       var staticText = File.ReadAllText(staticFile);
