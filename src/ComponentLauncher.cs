@@ -193,8 +193,8 @@ namespace Lornevia.ApplicationManagement.LorneviaApplication
                 {
                     ApplicationProperties.ApplicationRootPath = Path.GetFullPath(_compMgr.InstallationRootCatalog);
                 }
-                _compMgr.GlobalParameterStorage = (IHierarchicalParameterStg)_globalStorage;
-                _compMgr.ConfigurationParameterStorage = (IHierarchicalParameterStg)_configStorage;
+                _compMgr.GlobalParameterStorage = _globalStorage;
+                _compMgr.ConfigurationParameterStorage = _configStorage;
 
                 // launch the components
                 _compMgr.LaunchComponents(binCatalog);
