@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Markup;
-using Lornevia.ApplicationManagement.LorneviaApplication;
 using Lornevia.CommonAndInterfaces.Interop.Parameter;
 using Lornevia.CommonAndInterfaces.ManagedInterfaces;
 using Lornevia.CommonAndInterfaces.Utility;
