@@ -9,7 +9,7 @@ namespace Lornevia.ApplicationManagement.LorneviaApplication {
   /// every existing instance uses.
   /// </summary>
   public class ComponentManager : IComponentManager {
-    private string _mApplicationRootPath = "";
+    private string _applicationRootPath = "";
     private static IComponentContainer _componentContainer;
     private static IStructuredParameterStorage _baseStorage;  //For storage which should be known to both Componentmanager and sos.
     private static IStructuredParameterStorage _globalConfiguration;
@@ -39,17 +39,17 @@ namespace Lornevia.ApplicationManagement.LorneviaApplication {
       // empty.
       var installationInfo = _componentContainer as IInstallationInfo;
       if (installationInfo != null) {
-        _mApplicationRootPath = installationInfo.InstallationRootCatalog;
+        _applicationRootPath = installationInfo.InstallationRootCatalog;
       }
     }
 
     #region IComponentManager Members
     public string ApplicationRootPath {
       get {
-        return _mApplicationRootPath;
+        return _applicationRootPath;
       }
       set {
-        _mApplicationRootPath = value;
+        _applicationRootPath = value;
       }
     }
 

@@ -6,7 +6,7 @@ namespace Lornevia.ApplicationManagement.LorneviaApplication {
   public interface IComponentManager  {
     object GetComponent(string componentName, Guid guid);
     void Launch();
-    void SetGlobalConfig(ApplicationArguments SosArguments);
+    void SetGlobalConfig(ApplicationArguments sosArguments);
     void Shutdown();
   }
 }
