@@ -18,31 +18,31 @@ namespace Lornevia.ApplicationManagement.LorneviaApplication {
         if (arg.StartsWith("/AppName")) {
           // A value containing '=' splits into more than two parts and is ignored, keeping the
           // default.
-          var auxStr = arg.Split('=');
-          if (auxStr.Length==2)
-            ApplicationName = auxStr[1];
+          var parts = arg.Split('=');
+          if (parts.Length==2)
+            ApplicationName = parts[1];
         }
         else if (arg.StartsWith("/AppInstance")) {
-          var auxStr = arg.Split('=');
-          if (auxStr.Length == 2)
-            ApplicationInstance = auxStr[1];
+          var parts = arg.Split('=');
+          if (parts.Length == 2)
+            ApplicationInstance = parts[1];
         }
         else if (arg.StartsWith("/RegPath")) {
-          var auxStr = arg.Split('=');
-          if (auxStr.Length == 2)
-            RootRegistryPath = auxStr[1];
+          var parts = arg.Split('=');
+          if (parts.Length == 2)
+            RootRegistryPath = parts[1];
         } else if (arg.StartsWith("/ConfigFile")) {
-          var auxStr = arg.Split('=');
-          if (auxStr.Length==2)
-            ConfigurationFile= auxStr[1];
+          var parts = arg.Split('=');
+          if (parts.Length==2)
+            ConfigurationFile= parts[1];
         }
         else if (arg.StartsWith("/DynConfigFile"))
         {
           // Stays null when absent, which disables the application data profile in
           // ComponentLauncher.
-          var auxStr = arg.Split('=');
-          if (auxStr.Length == 2)
-            DynamicConfigurationFile = auxStr[1];
+          var parts = arg.Split('=');
+          if (parts.Length == 2)
+            DynamicConfigurationFile = parts[1];
         }
       }
     }
